@@ -21,7 +21,13 @@ namespace Autodesk.Revit.DB
 
     public class View : Element
     {
+        private readonly HashSet<ElementId> hidden = new HashSet<ElementId>();
+
         public View(Document document) : base(document) { }
+
+        public void HideElements(ICollection<ElementId> elementIds) { hidden.UnionWith(elementIds); }
+
+        internal bool IsHidden(Element element) { return hidden.Contains(element.Id); }
     }
 
     public class ViewPlan : View
@@ -192,7 +198,10 @@ namespace Autodesk.Revit.DB
 
         public Element Host { get; private set; }
 
-        public override BoundingBoxXYZ get_BoundingBox(View view) { return boundingBox; }
+        /// <summary>
+        /// The box given at construction; null in a view that hides the instance, as in Revit.
+        /// </summary>
+        public override BoundingBoxXYZ get_BoundingBox(View view) { return view != null && view.IsHidden(this) ? null : boundingBox; }
     }
 
     public class RoofType : HostObjAttributes

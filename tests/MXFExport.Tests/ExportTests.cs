@@ -165,6 +165,10 @@ namespace MXFExport.Tests
             new FamilyInstance(doc, BuiltInCategory.OST_Doors, new FamilySymbol(doc, 3, 7), wall, new XYZ(10, 0, 0));
             new FamilyInstance(doc, BuiltInCategory.OST_Windows, new FamilySymbol(doc), wall, new XYZ(14, 0, 3),
                 new BoundingBoxXYZ { Min = new XYZ(12, -0.25, 3), Max = new XYZ(16, 0.25, 7) });
+            // a window hidden in the active view is sized from its model box
+            FamilyInstance hidden = new FamilyInstance(doc, BuiltInCategory.OST_Windows, new FamilySymbol(doc), wall, new XYZ(4, 0, 3),
+                new BoundingBoxXYZ { Min = new XYZ(2, -0.25, 3), Max = new XYZ(6, 0.25, 7) });
+            (doc.ActiveView = new View(doc)).HideElements(new[] { hidden.Id });
 
             ExportLevels();
 
@@ -172,9 +176,9 @@ namespace MXFExport.Tests
             XElement door = exported.Element("DoorInsert");
             Assert.Equal("0.9144,2.1336 0,2.1336 0,0 0.9144,0", Points(door.Element("Door")));
             Assert.Equal("2.5908,0,0 1,0,0 0,1,0 0,0,1", Points(door.Element("Position")));
-            XElement window = exported.Element("WindowInsert");
-            Assert.Equal("1.2192,1.2192 0,1.2192 0,0 1.2192,0", Points(window.Element("Window")));
-            Assert.Equal("3.6576,0.9144,0", Points(new XElement("P", window.Element("Position").Element("Origin"))));
+            XElement[] windows = exported.Elements("WindowInsert").ToArray();
+            Assert.Equal(new[] { "1.2192,1.2192 0,1.2192 0,0 1.2192,0", "1.2192,1.2192 0,1.2192 0,0 1.2192,0" }, windows.Select(window => Points(window.Element("Window"))));
+            Assert.Equal(new[] { "3.6576,0.9144,0", "0.6096,0.9144,0" }, windows.Select(window => Points(new XElement("P", window.Element("Position").Element("Origin")))));
         }
 
         [Fact]

@@ -1454,7 +1454,7 @@ namespace MXFExport
             FamilyInstance window,
             Matrix4 trans)
         {
-            BoundingBoxXYZ bounds = window.get_BoundingBox(m_commandData.Application.ActiveUIDocument.Document.ActiveView);
+            BoundingBoxXYZ bounds = window.get_BoundingBox(m_commandData.Application.ActiveUIDocument.Document.ActiveView) ?? window.get_BoundingBox(null);
 
             XYZ minV = bounds.Min;
             Vector4 pMinT = new Vector4(minV);
@@ -1478,7 +1478,7 @@ namespace MXFExport
             FamilyInstance window,
             Matrix4 trans)
         {
-            BoundingBoxXYZ bounds = window.get_BoundingBox(m_commandData.Application.ActiveUIDocument.Document.ActiveView);
+            BoundingBoxXYZ bounds = window.get_BoundingBox(m_commandData.Application.ActiveUIDocument.Document.ActiveView) ?? window.get_BoundingBox(null);
 
             XYZ minV = bounds.Min;
             Vector4 pMinT = new Vector4(minV);
