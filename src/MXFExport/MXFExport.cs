@@ -110,7 +110,7 @@ namespace MXFExport
         }
         #endregion
 
-        #region IHmExternalCommand Members
+        #region IExternalCommand Members
         public Autodesk.Revit.UI.Result Execute(
            Autodesk.Revit.UI.ExternalCommandData commandData,
            ref string message,
@@ -460,7 +460,7 @@ namespace MXFExport
         /// <param name="profile"></param>
         private void CleanupProfile(Wall hostWall, ref List<Point2d> profile)
         {
-            Matrix4 trans = Comuter3DTo2DMatrix();
+            Matrix4 trans = Compute3DTo2DMatrix();
 
             ArrayList al2 = (ArrayList)doorsTable[hostWall.UniqueId];
             if (al2 != null)
@@ -668,7 +668,7 @@ namespace MXFExport
             // create transformations
             m_to2DMatrix = WallMatrix(arWall, new Vector4(0f, 0f, 0f));
             m_moveToOriginMatrix = ToOriginMatrix();
-            Matrix4 trans = Comuter3DTo2DMatrix();
+            Matrix4 trans = Compute3DTo2DMatrix();
 
             // adjust the origin of the mxf wall origin
             AdjustWallOrigin(trans, ref wallOrigin);
@@ -677,7 +677,7 @@ namespace MXFExport
             // points to 2d to construct polygons
             m_to2DMatrix = WallMatrix(arWall, new Vector4((float)wallOrigin.X, (float)wallOrigin.Y, (float)wallOrigin.Z));
             m_moveToOriginMatrix = ToOriginMatrix();
-            trans = Comuter3DTo2DMatrix();
+            trans = Compute3DTo2DMatrix();
 
             // create the initial 2D profile from the line shared by both
             // the front and back faces
@@ -739,7 +739,7 @@ namespace MXFExport
             foreach (List<Edge> face in m_face)
             {
                 Point2d minPt = new Point2d(double.MaxValue, double.MaxValue);
-                double minX2 = double.MaxValue;
+                double minY = double.MaxValue;
                 double minZ = double.MaxValue;
 
                 // go through each edge in the face
@@ -765,14 +765,14 @@ namespace MXFExport
                             wallOrigin = new Point3d((revitPt.X * m_scaleFactor), (revitPt.Y * m_scaleFactor), (revitPt.Z * m_scaleFactor));
                         }
 
-                        if (pt2d.Y < (minX2 - tolDistance))
+                        if (pt2d.Y < (minY - tolDistance))
                         {
-                            minX2 = pt2d.Y;
+                            minY = pt2d.Y;
                             minZ = revitPt.Z * m_scaleFactor;
                         }
                     }
 
-                    if (minX2 < (minPt.Y - tolDistance))
+                    if (minY < (minPt.Y - tolDistance))
                     {
                         wallOrigin.Z = minZ;
                     }
@@ -844,39 +844,39 @@ namespace MXFExport
         /// <param name="wallSkin"></param>
         private void SetFacePoints(ref Skin wallSkin)
         {
-            Point2d ptLLS = new Point2d(double.MaxValue, double.MaxValue);
-            Point2d ptULE = new Point2d(double.MinValue, double.MaxValue);
-            Point2d ptULS = new Point2d(double.MinValue, double.MinValue);
-            Point2d ptLLE = new Point2d(double.MaxValue, double.MinValue);
+            Point2d ptLowerStart = new Point2d(double.MaxValue, double.MaxValue);
+            Point2d ptLowerEnd = new Point2d(double.MinValue, double.MaxValue);
+            Point2d ptUpperEnd = new Point2d(double.MinValue, double.MinValue);
+            Point2d ptUpperStart = new Point2d(double.MaxValue, double.MinValue);
 
             for (int i = 0; i < wallSkin.FrontFace.Polygon.Count(); i++)
             {
                 Point2d pt = ((ObjectCollectionReadOnly<Point2d>)wallSkin.FrontFace.Polygon).GetItemAt(i);
-                int level = i + 1;
+                int pointNumber = i + 1;
                 //  LowerStart and UpperStart are aligned together
                 //  LowerEnd and UpperEnd are aligned together
-                if ((pt.X < (ptLLS.X - tolDistance)) || ((Math.Abs(pt.X - ptLLS.X) < tolDistance) && (pt.Y < ptLLS.Y)))
+                if ((pt.X < (ptLowerStart.X - tolDistance)) || ((Math.Abs(pt.X - ptLowerStart.X) < tolDistance) && (pt.Y < ptLowerStart.Y)))
                 {
-                    ptLLS = pt;
-                    wallSkin.FrontFace.LowerStart = level;
+                    ptLowerStart = pt;
+                    wallSkin.FrontFace.LowerStart = pointNumber;
                 }
 
-                if ((pt.X > (ptULE.X + tolDistance)) || ((Math.Abs(pt.X - ptULE.X) < tolDistance) && (pt.Y < ptULE.Y)))
+                if ((pt.X > (ptLowerEnd.X + tolDistance)) || ((Math.Abs(pt.X - ptLowerEnd.X) < tolDistance) && (pt.Y < ptLowerEnd.Y)))
                 {
-                    ptULE = pt;
-                    wallSkin.FrontFace.LowerEnd = level;
+                    ptLowerEnd = pt;
+                    wallSkin.FrontFace.LowerEnd = pointNumber;
                 }
 
-                if ((pt.X > (ptULS.X + tolDistance)) || ((Math.Abs(pt.X - ptULS.X) < tolDistance) && (pt.Y > ptULS.Y)))
+                if ((pt.X > (ptUpperEnd.X + tolDistance)) || ((Math.Abs(pt.X - ptUpperEnd.X) < tolDistance) && (pt.Y > ptUpperEnd.Y)))
                 {
-                    ptULS = pt;
-                    wallSkin.FrontFace.UpperEnd = level;
+                    ptUpperEnd = pt;
+                    wallSkin.FrontFace.UpperEnd = pointNumber;
                 }
 
-                if ((pt.X < (ptLLE.X - tolDistance)) || ((Math.Abs(pt.X - ptLLE.X) < tolDistance) && (pt.Y > ptLLE.Y)))
+                if ((pt.X < (ptUpperStart.X - tolDistance)) || ((Math.Abs(pt.X - ptUpperStart.X) < tolDistance) && (pt.Y > ptUpperStart.Y)))
                 {
-                    ptLLE = pt;
-                    wallSkin.FrontFace.UpperStart = level;
+                    ptUpperStart = pt;
+                    wallSkin.FrontFace.UpperStart = pointNumber;
                 }
             }
 
@@ -886,7 +886,7 @@ namespace MXFExport
             wallSkin.BackFace.UpperEnd = wallSkin.FrontFace.UpperEnd;
         }
 
-        private Matrix4 Comuter3DTo2DMatrix()
+        private Matrix4 Compute3DTo2DMatrix()
         {
             Matrix4 trans = Matrix4.Multiply(m_to2DMatrix.Inverse(), m_moveToOriginMatrix.Inverse());
 
@@ -1155,20 +1155,20 @@ namespace MXFExport
 
             Vector4 yAxis = new Vector4(0, 0, 1);
 
-            int m_found = 0;
-            List<List<Edge>> m_wallFace = new List<List<Edge>>();
+            int found = 0;
+            List<List<Edge>> wallFace = new List<List<Edge>>();
             foreach (List<Edge> face in faces)
             {
                 Vector4 refNormal = GetFaceNormal(face);
 
                 if (CloseToZero(refNormal.Z))
                 {
-                    m_wallFace.Add(face);
-                    m_wallFace.Add(face);
-                    return m_wallFace;
+                    wallFace.Add(face);
+                    wallFace.Add(face);
+                    return wallFace;
                 }
 
-                m_found++;
+                found++;
             }
 
             return faces;
@@ -1257,7 +1257,7 @@ namespace MXFExport
         /// <param name="wall"></param>
         private void ExportOpenings(Wall hostWall, LormeNixEA.MXF.Wall wall)
         {
-            Matrix4 trans = Comuter3DTo2DMatrix();
+            Matrix4 trans = Compute3DTo2DMatrix();
 
             ArrayList al = (ArrayList)doorsTable[hostWall.UniqueId];
             if (al != null)
@@ -1753,7 +1753,7 @@ namespace MXFExport
             List<Element> elist = new List<Element>();
 
             // Element class filter - FamilyInstances
-            ElementClassFilter sandClassFilter = new ElementClassFilter(typeof(FamilyInstance));
+            ElementClassFilter fiClassFilter = new ElementClassFilter(typeof(FamilyInstance));
 
             // Element category filter - roofs
             ElementCategoryFilter roofCategoryFilter = new ElementCategoryFilter(BuiltInCategory.OST_Roofs);
@@ -1769,8 +1769,8 @@ namespace MXFExport
             ElementClassFilter noTypesFilter = new ElementClassFilter(typeof(ElementType), true);
 
             // Get all elements
-            LogicalAndFilter structuralMEPComponentFilter = new LogicalAndFilter(structuralCategoriesFilter, noTypesFilter);
-            IList<Element> collector1 = new FilteredElementCollector(m_doc).WherePasses(structuralMEPComponentFilter).ToElements();
+            LogicalAndFilter structuralComponentFilter = new LogicalAndFilter(structuralCategoriesFilter, noTypesFilter);
+            IList<Element> collector1 = new FilteredElementCollector(m_doc).WherePasses(structuralComponentFilter).ToElements();
 
 
             return collector1;
