@@ -8,7 +8,7 @@ namespace MXFExport
         // constructor
         public LispTrace(string fileName) { traceFile = new System.IO.StreamWriter(fileName); }
         // write a line for debugging
-        public void WriteLine(string oneLine) { traceFile.WriteLine(oneLine); ; }
+        public void WriteLine(string oneLine) { traceFile.WriteLine(oneLine); }
         // close the trace
         public void Close() { traceFile.Close(); }
     }

@@ -301,7 +301,7 @@ namespace MXFExport
 
                     if (wallLevel.Name == level.Name)
                     {
-                        Line curve = ((((wall.Location as LocationCurve).Curve)) as Line);
+                        Line curve = (wall.Location as LocationCurve).Curve as Line;
                         if (curve != null)
                         {
                             XYZ p0 = curve.GetEndPoint(0) * m_scaleFactor;
@@ -704,7 +704,7 @@ namespace MXFExport
                         Vector4 finalPoint = trans.Transform(revitCoord);
 
                         // Create a 2D point instance and store in list
-                        Point2d pt2d = new Point2d((double)finalPoint.X, (double)finalPoint.Y);
+                        Point2d pt2d = new Point2d(finalPoint.X, finalPoint.Y);
 
                         if (!profile.Contains(pt2d))
                         {
@@ -756,7 +756,7 @@ namespace MXFExport
                         Vector4 finalPoint = trans.Transform(revitCoord);
 
                         // Create a 2D point instance and store in list
-                        Point2d pt2d = new Point2d((double)finalPoint.X, (double)finalPoint.Y);
+                        Point2d pt2d = new Point2d(finalPoint.X, finalPoint.Y);
 
                         if ((pt2d.X < (minPt.X - tolDistance)) ||
                             (AreVeryClose(pt2d.X, minPt.X)) && (pt2d.Y < (minPt.Y - tolDistance)))
@@ -906,9 +906,8 @@ namespace MXFExport
             PointF pt0 = pts[0];
             // upper rt
             PointF pt1 = pts[1];
-            PointF ptLL = new PointF(pt0.X, pt0.Y);
 
-            return new Matrix4(new Vector4(ptLL.X, ptLL.Y, 0));
+            return new Matrix4(new Vector4(pt0.X, pt0.Y, 0));
         }
 
         /// <summary>
@@ -1464,7 +1463,7 @@ namespace MXFExport
             Vector4 pMaxT = new Vector4(maxV);
             pMaxT = trans.Transform(pMaxT);
 
-            return (float)(pMaxT.X - pMinT.X);
+            return pMaxT.X - pMinT.X;
         }
 
         /// <summary>
@@ -1488,7 +1487,7 @@ namespace MXFExport
             Vector4 pMaxT = new Vector4(maxV);
             pMaxT = trans.Transform(pMaxT);
 
-            return (float)(pMaxT.Y - pMinT.Y);
+            return pMaxT.Y - pMinT.Y;
         }
         private static ViewPlan GetPlanform2DView(Element door)
         {
@@ -1686,7 +1685,7 @@ namespace MXFExport
 
                                         foreach (Point3d pt in pts)
                                         {
-                                            double offset = (key.Normal.Normalize() * (double)coreOffset).Z;
+                                            double offset = (key.Normal.Normalize() * coreOffset).Z;
 
                                             surface.Polygon.AddItem(new Point3d((pt.X * m_scaleFactor), (pt.Y * m_scaleFactor), ((pt.Z - offset) * m_scaleFactor)));
                                         }
@@ -1735,9 +1734,7 @@ namespace MXFExport
         /// <returns></returns>
         private IList<Element> GetAllRoofs()
         {
-            IList<Element> elements = new List<Element>();
-
-            elements = new FilteredElementCollector(m_commandData.Application.ActiveUIDocument.Document).OfClass(typeof(RoofBase)).ToElements();
+            IList<Element> elements = new FilteredElementCollector(m_commandData.Application.ActiveUIDocument.Document).OfClass(typeof(RoofBase)).ToElements();
 
             return elements;
         }
